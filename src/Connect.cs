@@ -136,7 +136,40 @@ namespace DorroVo
             do
             { 
                 res = doc.Find(cSearchInfo, cTxtRange, ref oBody);
+                // The first match gets the label and the later ones nothing, so it stands once.
+                cSearchInfo.QueryContents = query.Replace("html=\"" + label + "\"", "html=\"\"");
             }while(res == true);  
+        }
+
+        /// <summary>
+        ///     Implements the OnConnection method of the IDTExtensibility2 interface.
+        ///     Adds the button to the File menu, off until a page or a web opens.
+        ///   </summary>
+        public void OnConnection(object application, Extensibility.ext_ConnectMode connectMode, object addInInst, ref System.Array custom)
+        {
+            fp = (Microsoft.Office.Interop.FrontPage.Application)application;
+            addInInstance = addInInst;
+            cb = fp.CommandBars["Menu Bar"];
+            cbFileMenu = (CommandBarPopup)cb.Controls["File"];
+            e_myBtn = (CommandBarButton)cbFileMenu.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+            e_myBtn.Caption = "Insert PICS Label...";
+            e_myBtn.Enabled = false;
+            e_myBtn.Click += e_myBtn_Click;
+            fp.OnPageWindowActivate += fp_OnPageWindowActivate;
+            fp.OnPageClose += fp_OnPageClose;
+            fp.OnWebOpen += fp_OnWebOpen;
+            fp.OnWebNew += fp_OnWebNew;
+            fp.OnWebClose += fp_OnWebClose;
+        }
+
+        /// <summary>
+        /// Cancel, or OK on an empty answer, changes nothing.
+        /// </summary>
+        private void e_myBtn_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            String label = Microsoft.VisualBasic.Interaction.InputBox("PICS label (an HTML meta tag):", "Insert PICS Label");
+            if (label != "")
+                InsertLabel(fp.ActivePageWindow.Document, label);
         }
 
         /// <summary>
