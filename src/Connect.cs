@@ -131,11 +131,13 @@ namespace DorroVo
             //now use the query
             cSearchInfo.QueryContents = query;
             // Find is called again until it returns false, so every matching pics-label meta tag
-            // is replaced, not just the first; if a replacement still matched the query the loop
-            // would never end.
+            // is replaced, not just the first; each search starts after what the last one put, so
+            // a replacement that still matches the query is not found again.
             do
             { 
                 res = doc.Find(cSearchInfo, cTxtRange, ref oBody);
+                cTxtRange = (Microsoft.Office.Interop.FrontPageEditor.IHTMLTxtRange)oBody;
+                cTxtRange.collapse(false);
                 // The first match gets the label and the later ones nothing, so it stands once.
                 cSearchInfo.QueryContents = query.Replace("html=\"" + label + "\"", "html=\"\"");
             }while(res == true);  

@@ -79,8 +79,8 @@ namespace Microsoft.Office.Interop.FrontPageEditor
         /// <summary>
         /// Runs an fpquery from start (the top where it is null): finds the next element of the
         /// find tag whose rule attribute equals the rule's value, without case, and applies the
-        /// replace type ('none' or 'replaceTagAndContents'). Moves start past what it found or
-        /// put and hands the hit back in range; false when there is no further hit.
+        /// replace type ('none' or 'replaceTagAndContents'). Hands what it found or put back in
+        /// range; false when there is no further hit.
         /// </summary>
         public bool Find(SearchInfo info, IHTMLTxtRange start, ref object range)
         {
@@ -97,8 +97,6 @@ namespace Microsoft.Office.Interop.FrontPageEditor
                         string put = replace.GetAttribute("type") == "replaceTagAndContents" ? replace.GetAttribute("html") : tag.Value;
                         Html = Html.Remove(tag.Index, tag.Length).Insert(tag.Index, put);
                         range = new IHTMLTxtRange { Start = tag.Index, End = tag.Index + put.Length };
-                        if (start != null)
-                            start.Start = start.End = tag.Index + put.Length;
                         return true;
                     }
             return false;
